@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -91,7 +92,7 @@ public class GameTests
     [Fact]
     public void OnScreenButtonsMoveAndJumpAndShowTheirLook()
     {
-        (UnityEngine.UI.Image front, UnityEngine.UI.Image mark) left = scene.buttonImages["Left"];
+        (Image front, Image mark) left = scene.buttonImages["Left"];
         Assert.Equal(Scene.colorPullFront, left.front.color);
 
         scene.Hold(30, "Left");
