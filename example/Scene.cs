@@ -177,7 +177,7 @@ public class Scene
     }
 
     // Sets a [SerializeField] field, private ones too, as the scene loader does.
-    private static void SetField(Component component, string field, object value)
+    public static void SetField(Component component, string field, object value)
     {
         component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
     }

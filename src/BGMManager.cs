@@ -46,9 +46,10 @@ public class BGMManager : MonoBehaviour
         int index;
         do
         {
-            // Redraws until the index differs, so the same clip never plays twice in a row.
+            // Redraws until the index differs, so the same clip never plays twice in a row; a
+            // single clip is kept.
             index = Random.Range(0, arrayAudioClipBGM.Length);
-        } while (index == currentIndex);
+        } while (index == currentIndex && arrayAudioClipBGM.Length > 1);
 
         currentIndex = index;
 

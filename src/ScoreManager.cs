@@ -185,6 +185,9 @@ public class ScoreManager : MonoBehaviour
             textInterjection.text = "RESULT";
         }
 
+        // A hit's interjection still tweening would fade the text out again.
+        sequenceInterjection.Kill(true);
+
         // 矢印表示
         textInterjection.DOFade(1, 0.25f);
         transformArrow.gameObject.SetActive(true);

@@ -210,6 +210,8 @@ public class Walker : MonoBehaviour
         enableCheckTimerUpDownSpeed = false;
         enableCheckCountDirectionChange = false;
 
+        // A phase change still tweening would start the walk again on completing.
+        sequencePhase.Kill();
         sequencePhase = DOTween.Sequence();
         sequencePhase.Append(cashedTransform.DOScale(scaleDefault, secInitScale))
             .Join(cashedTransform.DOLocalMoveY(positionYDefault, secInitScale))

@@ -1,6 +1,7 @@
 // Tests through the scene as example/ builds it, one world at a time.
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -308,5 +309,33 @@ public class GameTests
         Assert.Equal(0, scene.audioSourceBGM.volume);
         Assert.False(scene.audioSourceBGM.isPlaying);
         Assert.NotEqual(clip, scene.audioSourceBGM.clip.name);
+
+        // A run that ends just after a phase change leaves the walker standing at its start size.
+        scene.Hold(1, "Space");
+        scene.Hold(50);
+        AddHits(15);
+        RunUntil(() => !scene.player.isJumping && !scene.player.isFalling);
+        x = WalkerPosition.x;
+        scene.Hold(60);
+        Assert.Equal(x, WalkerPosition.x);
+        Assert.Equal(2, scene.walker.transform.localScale.x);
+    }
+
+    [Fact]
+    public async Task WithOneClipEachRunEndsOnThatClip()
+    {
+        AudioClip clip = new AudioClip { name = "BGM1" };
+        Scene.SetField(scene.audioSourceBGM.GetComponent<BGMManager>(), "arrayAudioClipBGM", new[] { clip });
+
+        // Two plain jumps end two runs; a draw that waits for another clip never returns.
+        await Task.Run(() =>
+        {
+            for (int jump = 0; jump < 2; jump++)
+            {
+                scene.Hold(1, "Space");
+                scene.Hold(90);
+            }
+        }).WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Same(clip, scene.audioSourceBGM.clip);
     }
 }

@@ -170,6 +170,19 @@ namespace DG.Tweening
         }
     }
 
+    public static class TweenExtensions
+    {
+        // Stops the tween where it is; with complete, it first goes to its end and completes.
+        public static void Kill(this Tween tween, bool complete = false)
+        {
+            if (DOTween.Updater().tweens.Remove(tween) && complete)
+            {
+                tween.Goto(tween.duration);
+                tween.onComplete?.Invoke();
+            }
+        }
+    }
+
     public static class ShortcutExtensions
     {
         public static Tweener DOFade(this AudioSource target, float endValue, float duration)
