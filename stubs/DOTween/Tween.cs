@@ -172,7 +172,8 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
-        // Stops the tween where it is; with complete, it first goes to its end and completes.
+        // Stops the tween where it is; with complete, it first goes to its end and completes. A
+        // tween never made (null) or already done is left alone.
         public static void Kill(this Tween tween, bool complete = false)
         {
             if (DOTween.Updater().tweens.Remove(tween) && complete)
