@@ -34,7 +34,7 @@ public class Player : MonoBehaviour
     private Transform transformEye;
     private Vector3 cashedLocalPositionEye;
     private float positionEyeTop = 0.5f;
-    private float positionEyeCneter = 0.4f;
+    private float positionEyeCenter = 0.4f;
     private float positionEyeBottom = 0.3f;
 
     [Header("------ Jump ------")]
@@ -104,7 +104,7 @@ public class Player : MonoBehaviour
     private void Start()
     {
         cashedLocalPositionEye = transformEye.localPosition;
-        cashedLocalPositionEye.y = positionEyeCneter;
+        cashedLocalPositionEye.y = positionEyeCenter;
         transformEye.localPosition = cashedLocalPositionEye;
 
         // 体移動を一時停止
@@ -261,7 +261,7 @@ public class Player : MonoBehaviour
                 scoreManager.ResetCombo();
 
                 // 目を通常時の表情に
-                cashedLocalPositionEye.y = positionEyeCneter;
+                cashedLocalPositionEye.y = positionEyeCenter;
                 transformEye.localPosition = cashedLocalPositionEye;
 
                 isFalling = false;
